@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using MellaTia;
 using PX.Data;
+using PX.Objects.SO;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -33,6 +34,14 @@ namespace MellaTia.Tests
             OrderTreeView graph = PXGraph.CreateInstance<OrderTreeView>();
             graph.CustFilter.Cache.SetValueExt<CustomerFilter.customerID>(graph.CustFilter.Current, customerID);
             return graph;
+        }
+
+        /// <summary>The sales view that the sales orders screen opens on an order of the loaded store.</summary>
+        public static OrderTreeView FromOrder(string orderNbr)
+        {
+            SOOrderEntry screen = PXGraph.CreateInstance<SOOrderEntry>();
+            screen.Document.Current = screen.Document.Search<SOOrder.orderNbr>(orderNbr, "SO");
+            return (OrderTreeView)Assert.Throws<PXRedirectRequiredException>(() => screen.inquiry.MenuActions.Single().Press()).Graph;
         }
 
         /// <summary>The tree's children of a node, as "ItemCD: Description".</summary>
