@@ -75,11 +75,10 @@ namespace PX.Data.BQL
         /// extension is taken from the row it extends.</summary>
         public object Table(Type table)
         {
-            foreach (var slot in Slots.Where(s => s.Table == table)
-                .Concat(Slots.Where(s => table.IsAssignableFrom(s.Table) || s.Table.IsAssignableFrom(table))))
-            {
-                return slot.Row;
-            }
+            var found = Slots.Where(s => s.Table == table)
+                .Concat(Slots.Where(s => table.IsAssignableFrom(s.Table) || s.Table.IsAssignableFrom(table))).FirstOrDefault();
+            if (found.Table != null)
+                return found.Row;
             Type baseType = table.BaseType;
             if (baseType != null && baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(PXCacheExtension<>))
             {

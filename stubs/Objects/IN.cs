@@ -44,8 +44,6 @@ namespace PX.Objects.IN
         public virtual int? SubItemID { get; set; }
         public abstract class subItemID : IBqlField { }
 
-        public virtual int? SiteID { get; set; }
-
         public virtual decimal? QtyOnHand { get; set; }
         public abstract class qtyOnHand : IBqlField { }
 
