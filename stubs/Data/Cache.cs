@@ -111,9 +111,10 @@ namespace PX.Data
             field.SetValue(row, value == null || type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
         }
 
-        internal static bool SameKeys(object a, object b)
-            => Fields(a.GetType()).Where(f => f.GetCustomAttributes<PXFieldAttribute>().Any(k => k.IsKey))
-                .All(f => Equals(f.GetValue(a), f.GetValue(b)));
+        internal static IEnumerable<PropertyInfo> Keys(Type type)
+            => Fields(type).Where(f => f.GetCustomAttributes<PXFieldAttribute>().Any(k => k.IsKey));
+
+        internal static bool SameKeys(object a, object b) => Keys(a.GetType()).All(f => Equals(f.GetValue(a), f.GetValue(b)));
 
         internal static object GetExtension(object row, Type extensionType)
         {
@@ -175,11 +176,13 @@ namespace PX.Data
         private void Default(object row, PropertyInfo field)
         {
             var args = new PXFieldDefaultingEventArgs(row);
-            Graph?.RaiseEvent(this, field.Name + "_FieldDefaulting", args);
+            Graph.RaiseEvent(this, field.Name + "_FieldDefaulting", args);
             SetField(row, field.Name, args.NewValue ?? field.GetValue(row) ?? field.GetCustomAttribute<PXDefaultAttribute>()?.GetDefault(Graph));
         }
 
-        private Entry Find(object row) => entries.FirstOrDefault(e => ReferenceEquals(e.Row, row)) ?? entries.FirstOrDefault(e => SameKeys(e.Row, row));
+        private Entry Own(object row) => entries.FirstOrDefault(e => ReferenceEquals(e.Row, row));
+
+        private Entry Find(object row) => Own(row) ?? entries.FirstOrDefault(e => SameKeys(e.Row, row));
 
         /// <summary>Takes the row's values into the cached row of the same keys (a store row joins
         /// the cache as Updated) and raises FieldUpdated for each field that changed.</summary>
@@ -216,7 +219,7 @@ namespace PX.Data
             PropertyInfo field = Field(ItemType, typeof(F).Name);
             object old = field.GetValue(row);
             SetField(row, field.Name, value);
-            Entry entry = entries.FirstOrDefault(e => ReferenceEquals(e.Row, row));
+            Entry entry = Own(row);
             if (entry != null)
             {
                 SetField(entry.Original, field.Name, value);
@@ -229,12 +232,12 @@ namespace PX.Data
 
         private void Updated(object row, PropertyInfo field, object old)
         {
-            Graph?.RaiseEvent(this, field.Name + "_FieldUpdated", new PXFieldUpdatedEventArgs(row, old));
+            Graph.RaiseEvent(this, field.Name + "_FieldUpdated", new PXFieldUpdatedEventArgs(row, old));
             foreach (PropertyInfo formula in Fields(ItemType))
                 Compute(Graph, new BqlRow(ItemType, row), row, formula, field.Name);
         }
 
-        public PXEntryStatus GetStatus(object row) => entries.FirstOrDefault(e => ReferenceEquals(e.Row, row))?.Status ?? PXEntryStatus.Notchanged;
+        public PXEntryStatus GetStatus(object row) => Own(row)?.Status ?? PXEntryStatus.Notchanged;
 
         public void Clear()
         {
@@ -264,12 +267,12 @@ namespace PX.Data
         public object GetValueExt(object row, string fieldName)
         {
             var args = new PXFieldSelectingEventArgs(row, GetField(row, fieldName));
-            Graph?.RaiseEvent(this, Field(ItemType, fieldName).Name + "_FieldSelecting", args);
+            Graph.RaiseEvent(this, Field(ItemType, fieldName).Name + "_FieldSelecting", args);
             return args.ReturnValue;
         }
 
         /// <summary>Host side: the row is shown.</summary>
-        public void RaiseRowSelected(object row) => Graph?.RaiseEvent(this, "RowSelected", new PXRowSelectedEventArgs(row));
+        public void RaiseRowSelected(object row) => Graph.RaiseEvent(this, "RowSelected", new PXRowSelectedEventArgs(row));
 
         public void RaiseExceptionHandling<F>(object row, object newValue, Exception exception) where F : IBqlField
         {

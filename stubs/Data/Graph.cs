@@ -236,8 +236,7 @@ namespace PX.Data
         public PXResultset<T> Search<F>(params object[] values) where F : IBqlField
         {
             PropertyInfo searched = PXCache.Field(typeof(T), typeof(F).Name);
-            List<PropertyInfo> fields = new[] { searched }.Concat(PXCache.Fields(typeof(T))
-                .Where(f => f.Name != searched.Name && f.GetCustomAttributes<PXFieldAttribute>().Any(a => a.IsKey))).ToList();
+            List<PropertyInfo> fields = new[] { searched }.Concat(PXCache.Keys(typeof(T)).Where(f => f.Name != searched.Name)).ToList();
             return new PXResultset<T>(Run(Graph, null).Where(result =>
             {
                 T row = result;
