@@ -24,7 +24,7 @@ namespace MellaTia
 		[PXButton(CommitChanges = true)]
 		public virtual IEnumerable OpenCustomerLaunchPad(PXAdapter adapter)
 		{
-			if (Base.BAccount.Current != null && Base.BAccount.Current.BAccountID != null)
+			if (Base.BAccount.Current != null && Base.BAccount.Current.BAccountID != null && Base.BAccount.Cache.GetStatus(Base.BAccount.Current) != PXEntryStatus.Inserted)
 			{
 				var graph = PXGraph.CreateInstance<OrderTreeView>();
 				graph.Clear();

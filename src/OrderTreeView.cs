@@ -484,8 +484,9 @@ namespace MellaTia
                                                                 InnerJoin<SOOrder, 
                                                                     On<SOOrder.orderNbr, Equal<SOLine.orderNbr>, 
                                                                         And<SOOrder.orderType, Equal<SOLine.orderType>>>>,
-                                                                Where<SOLine.orderNbr, Equal<Required<SOLine.orderNbr>>>>
-                        .Select(this, TreeViewDataSource.Current.OrderNbr))
+                                                                Where<SOLine.orderNbr, Equal<Required<SOLine.orderNbr>>,
+                                                                    And<SOLine.orderType, Equal<Required<SOLine.orderType>>>>>
+                        .Select(this, TreeViewDataSource.Current.OrderNbr, TreeViewDataSource.Current.OrderType))
                     {
                         SOLine line2 = (SOLine)line;
                         SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(line2);
@@ -903,7 +904,7 @@ namespace MellaTia
             CustomerFilter row = (CustomerFilter)e.Row;
             // The default start date is January 1 of the current year by the server clock.
             var Now = new System.DateTime(System.DateTime.Now.Year, 1, 1);
-            row.StartDate = Now;
+            e.NewValue = Now;
         }
 
         /// <summary>
@@ -1201,8 +1202,8 @@ namespace MellaTia
             }
             
             // Each selected item is added once with default values, however many of its lines were
-            // ticked.
-            List<int?> addedInventory = addedItems.Select(i => i.InventoryID).Distinct().ToList();
+            // ticked. Lines with no item add nothing.
+            List<int?> addedInventory = addedItems.Where(i => i.InventoryID != null).Select(i => i.InventoryID).Distinct().ToList();
 
             if (addedInventory.Count > 0)
             {
@@ -1319,7 +1320,8 @@ namespace MellaTia
         public virtual IEnumerable copyOrder(PXAdapter adapter)
         {
             
-            // Copies only the lines of an order node into a new order for the filter's customer.
+            // Copies only the lines of an order node into a new order for the filter's customer,
+            // or for the order's own customer when the filter shows all customers.
             // Each line keeps its item, warehouse, quantity and unit. Branch comes from the new
             // order header.
             if (this.TreeViewDataSource.Current != null )
@@ -1330,7 +1332,9 @@ namespace MellaTia
                     SOOrderEntry eOrder = PXGraph.CreateInstance<SOOrderEntry>();
 
                     SOOrder order = eOrder.Document.Insert();
-                    order.CustomerID = settings.CustomerID;
+                    SOOrder source = PXSelect<SOOrder, Where<SOOrder.orderType, Equal<Required<SOOrder.orderType>>,
+                        And<SOOrder.orderNbr, Equal<Required<SOOrder.orderNbr>>>>>.Select(this, TreeViewDataSource.Current.OrderType, TreeViewDataSource.Current.OrderNbr);
+                    order.CustomerID = settings.CustomerID ?? source?.CustomerID;
                     order = eOrder.Document.Update(order);
 
                     SOLine line = new SOLine();

@@ -177,7 +177,7 @@ namespace PX.Data
         {
             var args = new PXFieldDefaultingEventArgs(row);
             Graph.RaiseEvent(this, field.Name + "_FieldDefaulting", args);
-            SetField(row, field.Name, args.NewValue ?? field.GetValue(row) ?? field.GetCustomAttribute<PXDefaultAttribute>()?.GetDefault(Graph));
+            SetField(row, field.Name, args.NewValue ?? field.GetCustomAttribute<PXDefaultAttribute>()?.GetDefault(Graph));
         }
 
         private Entry Own(object row) => entries.FirstOrDefault(e => ReferenceEquals(e.Row, row));

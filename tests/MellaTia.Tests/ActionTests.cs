@@ -51,9 +51,10 @@ namespace MellaTia.Tests
         [Fact]
         public void QuickOrderMakesAnUnsavedOrderForTheCustomerWithEachTickedItemOnce()
         {
-            OrderTreeView graph = Host.SalesView(1);
+            // SO003's line has no item: ticked, it adds nothing.
+            OrderTreeView graph = Host.SalesView(1, ("\"InventoryID\": 502, \"SiteID\": 1", "\"SiteID\": 1"));
             LineDetails[] lines = Host.Lines(graph, null, "0");
-            Tick(graph, lines[0], lines[1], lines[2]);
+            Tick(graph, lines);
 
             SOOrderEntry entry = Opened<SOOrderEntry>(graph.newOrder);
             Assert.Equal(PXEntryStatus.Inserted, entry.Document.Cache.GetStatus(entry.Document.Current));
