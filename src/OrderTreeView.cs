@@ -1332,8 +1332,7 @@ namespace MellaTia
                     SOOrderEntry eOrder = PXGraph.CreateInstance<SOOrderEntry>();
 
                     SOOrder order = eOrder.Document.Insert();
-                    SOOrder source = PXSelect<SOOrder, Where<SOOrder.orderType, Equal<Required<SOOrder.orderType>>,
-                        And<SOOrder.orderNbr, Equal<Required<SOOrder.orderNbr>>>>>.Select(this, TreeViewDataSource.Current.OrderType, TreeViewDataSource.Current.OrderNbr);
+                    SOOrder source = eOrder.Document.Search<SOOrder.orderNbr>(TreeViewDataSource.Current.OrderNbr, TreeViewDataSource.Current.OrderType);
                     order.CustomerID = settings.CustomerID ?? source?.CustomerID;
                     order = eOrder.Document.Update(order);
 
