@@ -901,7 +901,6 @@ namespace MellaTia
         {
             if ((object)e.Row == null) return;
 
-            CustomerFilter row = (CustomerFilter)e.Row;
             // The default start date is January 1 of the current year by the server clock.
             var Now = new System.DateTime(System.DateTime.Now.Year, 1, 1);
             e.NewValue = Now;
