@@ -250,13 +250,13 @@ namespace MellaTia
                         }
                         #endregion
 
-                        TreeViewItem treeViewItemLocal = new TreeViewItem();
-                        treeViewItemLocal.ItemCD = "SS" + soOrderShipment.ShipmentNbr.Trim();
-                        treeViewItemLocal.Description = "Ship: " + soOrderShipment.ShipmentNbr.Trim() + " - " + orderStatusDesc;
-                        treeViewItemLocal.OrderNbr = soOrderShipment.OrderNbr;
-                        treeViewItemLocal.ShipmentNbr = soOrderShipment.ShipmentNbr;
-                        treeViewItemLocal.ShipmentSource = shipmentSource;  //This is for the Launch button (SO Shipment or Receipt)
-                        yield return treeViewItemLocal;
+                        TreeViewItem shipmentNode = new TreeViewItem();
+                        shipmentNode.ItemCD = "SS" + soOrderShipment.ShipmentNbr.Trim();
+                        shipmentNode.Description = "Ship: " + soOrderShipment.ShipmentNbr.Trim() + " - " + orderStatusDesc;
+                        shipmentNode.OrderNbr = soOrderShipment.OrderNbr;
+                        shipmentNode.ShipmentNbr = soOrderShipment.ShipmentNbr;
+                        shipmentNode.ShipmentSource = shipmentSource;  //This is for the Launch button (SO Shipment or Receipt)
+                        yield return shipmentNode;
                     }
                 }
 
@@ -351,14 +351,14 @@ namespace MellaTia
                         //Orders
                         if (!(string.IsNullOrEmpty(((SOOrder)line).OrderNbr)))
                         {
-                            TreeViewItem treeViewItemLocal = new TreeViewItem();
-                            treeViewItemLocal.ItemCD = "OO" + ((SOOrder)line).OrderNbr.Trim();
-                            treeViewItemLocal.Description = "Ord: " + ((SOOrder)line).OrderNbr.Trim() + " - " + orderStatusDesc;
-                            treeViewItemLocal.OrderNbr = ((SOOrder)line).OrderNbr.Trim();
-                            treeViewItemLocal.OrderType = ((SOOrder)line).OrderType.Trim();
-                            treeViewItemLocal.ShipmentNbr = null;
+                            TreeViewItem orderNode = new TreeViewItem();
+                            orderNode.ItemCD = "OO" + ((SOOrder)line).OrderNbr.Trim();
+                            orderNode.Description = "Ord: " + ((SOOrder)line).OrderNbr.Trim() + " - " + orderStatusDesc;
+                            orderNode.OrderNbr = ((SOOrder)line).OrderNbr.Trim();
+                            orderNode.OrderType = ((SOOrder)line).OrderType.Trim();
+                            orderNode.ShipmentNbr = null;
 
-                            yield return treeViewItemLocal;
+                            yield return orderNode;
                         }
 
                     }
@@ -464,12 +464,12 @@ namespace MellaTia
 						And2<Where<SOOrder.orderDate, GreaterEqual<Current<CustomerFilter.startDate>>,Or<Current<CustomerFilter.startDate>,IsNull>>,
 						And<Where<SOOrder.orderDate, LessEqual<Current<CustomerFilter.endDate>>,Or<Current<CustomerFilter.endDate>,IsNull>>>>>>>>>.Select(this))
                     {
-                        SOLine line2 = (SOLine)line;
-                        SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(line2);
+                        SOLine soLine = (SOLine)line;
+                        SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(soLine);
                         SOOrder order = line;
 
                         InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>
-							.Select(this, line2.InventoryID);
+							.Select(this, soLine.InventoryID);
 
 						if (item != null)
                             extension.ItemClassID = item == null ? null : item.ItemClassID;
@@ -488,11 +488,11 @@ namespace MellaTia
                                                                     And<SOLine.orderType, Equal<Required<SOLine.orderType>>>>>
                         .Select(this, TreeViewDataSource.Current.OrderNbr, TreeViewDataSource.Current.OrderType))
                     {
-                        SOLine line2 = (SOLine)line;
-                        SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(line2);
+                        SOLine soLine = (SOLine)line;
+                        SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(soLine);
                         SOOrder order = line;
 
-                        InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line2.InventoryID);
+                        InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, soLine.InventoryID);
 
 						if (item != null)
                             extension.ItemClassID = item == null ? null : item.ItemClassID;
@@ -513,12 +513,12 @@ namespace MellaTia
                                             Where<SOShipLine.shipmentNbr, Equal<Required<SOShipLine.shipmentNbr>>>>
                             .Select(this, TreeViewDataSource.Current.ShipmentNbr))
                         {
-                            SOShipLine line2 = (SOShipLine)line;
-                            SOLine line_1 = (SOLine)line;
+                            SOShipLine shipLine = (SOShipLine)line;
+                            SOLine soLine = (SOLine)line;
 
-                            InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line_1.InventoryID);
+                            InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, soLine.InventoryID);
 
-							data.Add(SOShipLineToLineDetailsSmartPanel(line2, line_1, item));
+							data.Add(SOShipLineToLineDetailsSmartPanel(shipLine, soLine, item));
                         }
                     }
                     else
@@ -531,12 +531,12 @@ namespace MellaTia
                                                                             Where<SOLineSplit.pOReceiptNbr, Equal<Required<SOLineSplit.pOReceiptNbr>>>>
                             .Select(this, TreeViewDataSource.Current.ShipmentNbr))
                         {
-                            SOLineSplit line2 = (SOLineSplit)line;
-                            SOLine line_1 = (SOLine)line;
+                            SOLineSplit split = (SOLineSplit)line;
+                            SOLine soLine = (SOLine)line;
 
-							InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line_1.InventoryID);
+							InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, soLine.InventoryID);
 
-							data.Add(POReceiptLineToLineDetailsSmartPanel(line2, line_1, item));
+							data.Add(POReceiptLineToLineDetailsSmartPanel(split, soLine, item));
                         }
                     }
                 }
@@ -548,11 +548,11 @@ namespace MellaTia
                     foreach (PXResult<ARTran> line in PXSelect<ARTran, Where<ARTran.refNbr, Equal<Required<ARTran.refNbr>>, 
 						And<ARTran.tranType, Equal<Required<ARTran.tranType>>>>>.Select(this, TreeViewDataSource.Current.InvoiceNbr, TreeViewDataSource.Current.InvoiceDocType))
                     {
-                        ARTran line2 = line;
+                        ARTran arTran = line;
 
-                        InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line2.InventoryID);
+                        InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, arTran.InventoryID);
 
-						data.Add(SOLineToLineDetails((ARTran)line, item));
+						data.Add(ARTranToLineDetails((ARTran)line, item));
                     }
                 }
             }
@@ -571,9 +571,9 @@ namespace MellaTia
         /// The first four characters of the financial period are read as the year, for example
         /// "202403" gives 2024. A null period, or one shorter than four characters, throws.
         /// </summary>
-        private bool IsPeriodWithinRange(string Period, int year)
+        private bool IsPeriodWithinRange(string period, int year)
         {
-            int Yr = System.Convert.ToInt16(Period.Substring(0, 4));
+            int Yr = System.Convert.ToInt16(period.Substring(0, 4));
             return Yr == year;
         }
         #region GetSubnodes
@@ -781,7 +781,7 @@ namespace MellaTia
                 }
 
                 // Sales
-                decimal lyrSales = 0m; 
+                decimal lastYearSales = 0m; 
                 decimal currYearSales = 0m;
 				// Only rows whose period equals the last activity period are added, which keeps a
 				// period from being counted more than once in the join. Sales are split into last
@@ -794,19 +794,19 @@ namespace MellaTia
                                                             And<BaseARHistoryByPeriod.branchID, Equal<ARHistory.branchID>>>>>>>,
                                                                 Where<ARHistory.customerID, Equal<Required<CustomerFilter.customerID>>>>.Select(this, settings.CustomerID))
                 {
-                    ARHistory local = (ARHistory)line;
-                    BaseARHistoryByPeriod local_1 = (BaseARHistoryByPeriod)line;
-                    if (IsPeriodWithinRange(local.FinPeriodID, System.DateTime.Today.AddYears(-1).Year) && (local_1.FinPeriodID == local_1.LastActivityPeriod))
+                    ARHistory history = (ARHistory)line;
+                    BaseARHistoryByPeriod historyByPeriod = (BaseARHistoryByPeriod)line;
+                    if (IsPeriodWithinRange(history.FinPeriodID, System.DateTime.Today.AddYears(-1).Year) && (historyByPeriod.FinPeriodID == historyByPeriod.LastActivityPeriod))
                     {
                         // The cast throws if FinPtdSales is null.
-                        lyrSales += (decimal)local.FinPtdSales;
+                        lastYearSales += (decimal)history.FinPtdSales;
                     }
-                    if (IsPeriodWithinRange(local.FinPeriodID, System.DateTime.Today.Year) && (local_1.FinPeriodID == local_1.LastActivityPeriod))
+                    if (IsPeriodWithinRange(history.FinPeriodID, System.DateTime.Today.Year) && (historyByPeriod.FinPeriodID == historyByPeriod.LastActivityPeriod))
                     {
-                        currYearSales += (decimal)local.FinPtdSales;
+                        currYearSales += (decimal)history.FinPtdSales;
                     }
                 }
-                newRow.LastYRSales = lyrSales;
+                newRow.LastYRSales = lastYearSales;
                 newRow.YTDSales = currYearSales;
             }
 
@@ -876,10 +876,10 @@ namespace MellaTia
             row.InvoiceNbr = null;
 			row.ShowAllCustomers = false;
 
-			Customer defCustClassQuery = PXSelect<Customer, Where<Customer.bAccountID, Equal<Required<Customer.bAccountID>>>>.Select(this, row.CustomerID);
-            if (defCustClassQuery != null)
+			Customer customer = PXSelect<Customer, Where<Customer.bAccountID, Equal<Required<Customer.bAccountID>>>>.Select(this, row.CustomerID);
+            if (customer != null)
             {
-                row.CustomerClassID = defCustClassQuery.CustomerClassID;
+                row.CustomerClassID = customer.CustomerClassID;
             }
 
             if (row != null && row.CustomerID == null)
@@ -1122,13 +1122,13 @@ namespace MellaTia
             line = SOLineToLineDetailsSmartPanel(soLineRow, detailExt, item);
             return line;
         }
-        private LineDetails SOLineToLineDetails(SOShipLine soShipLineRow, SOLine soLineRow, InventoryItem item)
+        private LineDetails SOShipLineToLineDetails(SOShipLine soShipLineRow, SOLine soLineRow, InventoryItem item)
         {
             LineDetails line = new LineDetails();
             line = SOShipLineToLineDetailsSmartPanel(soShipLineRow, soLineRow, item);
             return line;
         }
-        private LineDetails SOLineToLineDetails(ARTran arTranRow, InventoryItem item)
+        private LineDetails ARTranToLineDetails(ARTran arTranRow, InventoryItem item)
         {
             LineDetails line = new LineDetails();
             line = ARTranToLineDetailsSmartPanel(arTranRow, item);
@@ -1171,9 +1171,9 @@ namespace MellaTia
             if (this.PrevItems.Current != null && PrevItems.Current.InventoryID.HasValue)
             {
                 InventorySummaryEnq sumEnqGraph = PXGraph.CreateInstance<InventorySummaryEnq>();
-                PX.Objects.IN.InventorySummaryEnqFilter mailFilter = new PX.Objects.IN.InventorySummaryEnqFilter();
-                mailFilter.InventoryID = PrevItems.Current.InventoryID;
-                mailFilter = sumEnqGraph.Filter.Insert(mailFilter);
+                PX.Objects.IN.InventorySummaryEnqFilter summaryFilter = new PX.Objects.IN.InventorySummaryEnqFilter();
+                summaryFilter.InventoryID = PrevItems.Current.InventoryID;
+                summaryFilter = sumEnqGraph.Filter.Insert(summaryFilter);
                 // Opening another screen is done by throwing a redirect exception. Code after it
                 // does not run.
                 throw new PXRedirectRequiredException(sumEnqGraph, null) { Mode = PXBaseRedirectException.WindowMode.NewWindow };
@@ -1300,15 +1300,15 @@ namespace MellaTia
             {
                 // The AR invoice screen is tried first. The SO invoice screen is used only if the
                 // document is not found there.
-                ARInvoiceEntry graph1 = PXGraph.CreateInstance<ARInvoiceEntry>();
-                graph1.Document.Current = graph1.Document.Search<ARInvoice.refNbr>(item.InvoiceNbr, item.InvoiceDocType);
-                if (graph1.Document.Current != null)
-                    throw new PXRedirectRequiredException(graph1, null) { Mode = PXBaseRedirectException.WindowMode.NewWindow };
+                ARInvoiceEntry arInvoiceEntry = PXGraph.CreateInstance<ARInvoiceEntry>();
+                arInvoiceEntry.Document.Current = arInvoiceEntry.Document.Search<ARInvoice.refNbr>(item.InvoiceNbr, item.InvoiceDocType);
+                if (arInvoiceEntry.Document.Current != null)
+                    throw new PXRedirectRequiredException(arInvoiceEntry, null) { Mode = PXBaseRedirectException.WindowMode.NewWindow };
 
-                SOInvoiceEntry graph2 = PXGraph.CreateInstance<SOInvoiceEntry>();
-                graph2.Document.Current = graph2.Document.Search<ARInvoice.refNbr>(item.InvoiceNbr, item.InvoiceDocType);
-                if (graph2.Document.Current != null)
-                    throw new PXRedirectRequiredException(graph2, null) { Mode = PXBaseRedirectException.WindowMode.NewWindow };
+                SOInvoiceEntry soInvoiceEntry = PXGraph.CreateInstance<SOInvoiceEntry>();
+                soInvoiceEntry.Document.Current = soInvoiceEntry.Document.Search<ARInvoice.refNbr>(item.InvoiceNbr, item.InvoiceDocType);
+                if (soInvoiceEntry.Document.Current != null)
+                    throw new PXRedirectRequiredException(soInvoiceEntry, null) { Mode = PXBaseRedirectException.WindowMode.NewWindow };
             }
 
             return adapter.Get();
