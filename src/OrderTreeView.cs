@@ -162,7 +162,7 @@ namespace MellaTia
                                                                         And<SOOrderShipment.shipmentNbr, Equal<Required<SOOrderShipment.shipmentNbr>>>>>>>>>>>,
                                                         Aggregate<
                                                             GroupBy<ARTran.refNbr>>>
-                                                .Select(this, itemCD.ToString().Replace("SS", "")))
+                                                .Select(this, itemCD.Replace("SS", "")))
                 {
                     yield return createInvoiceNode(arRegister);
                 }
@@ -175,7 +175,7 @@ namespace MellaTia
                 foreach (PXResult<SOOrderShipment, SOShipment, POReceipt> line in PXSelectJoin<SOOrderShipment,
                         LeftJoin<SOShipment, On<SOShipment.shipmentNbr, Equal<SOOrderShipment.shipmentNbr>, And<SOShipment.shipmentType, Equal<SOOrderShipment.shipmentType>>>,
                             LeftJoin<POReceipt, On<POReceipt.receiptNbr, Equal<SOOrderShipment.shipmentNbr>>>>, 
-                                Where<SOOrderShipment.orderNbr, Equal<Required<SOOrderShipment.orderNbr>>>>.Select(this, itemCD.ToString().Replace("OO", "")))
+                                Where<SOOrderShipment.orderNbr, Equal<Required<SOOrderShipment.orderNbr>>>>.Select(this, itemCD.Replace("OO", "")))
                 {
                     SOOrderShipment soOrderShipment = line;
                     SOShipment soShipment = line;
@@ -285,20 +285,20 @@ namespace MellaTia
                                             And<SOLine.orderNbr, Equal<Required<SOLine.orderNbr>>,
                                                 And<SOOrderShipment.shipmentNbr, IsNull>>>>>>>>>>
 																	,Aggregate<
-                            GroupBy<ARTran.refNbr>>>.Select(this, itemCD.ToString().Replace("OO", "")))
+                            GroupBy<ARTran.refNbr>>>.Select(this, itemCD.Replace("OO", "")))
                 {
                     yield return createInvoiceNode(arRegister);
                 }
 
             }
-            else if (itemCD.ToString() == "0")
+            else if (itemCD == "0")
             {   //List the Sales Orders matching the filter
                 // The order query joins SO tables, so it runs only when the distribution feature
                 // is enabled. Otherwise the root shows AR documents only.
                 if (PXAccess.FeatureInstalled<FeaturesSet.distributionModule>())
                 {   //First, check if the distro module is installed, else it will bomb
                     // Grouped by order number, so the root shows one node per order number.
-                    foreach (PXResult<SOOrder, SOOrderShipment, SOLine, InventoryItem> line in PXSelectJoinGroupBy<SOOrder,
+                    foreach (SOOrder order in PXSelectJoinGroupBy<SOOrder,
                         LeftJoin<SOOrderShipment, On<SOOrderShipment.orderNbr, Equal<SOOrder.orderNbr>, And<SOOrderShipment.orderType, Equal<SOOrder.orderType>>>,
                             LeftJoin<SOLine, On<SOLine.orderNbr, Equal<SOOrder.orderNbr>, And<SOLine.orderType, Equal<SOOrder.orderType>>>,
                                 LeftJoin<InventoryItem, On<InventoryItem.inventoryID, Equal<SOLine.inventoryID>>>>>, 
@@ -313,7 +313,7 @@ namespace MellaTia
 																					Aggregate<GroupBy<SOOrder.orderNbr>>>.Select(this))
                     {
                         string orderStatusDesc = "";
-                        switch (((SOOrder)line).Status.Trim().ToUpper())
+                        switch (order.Status.Trim().ToUpper())
                         {
                             case "N":
                                 orderStatusDesc = "Open";
@@ -349,13 +349,13 @@ namespace MellaTia
                         }
 
                         //Orders
-                        if (!(string.IsNullOrEmpty(((SOOrder)line).OrderNbr)))
+                        if (!string.IsNullOrEmpty(order.OrderNbr))
                         {
                             TreeViewItem orderNode = new TreeViewItem();
-                            orderNode.ItemCD = "OO" + ((SOOrder)line).OrderNbr.Trim();
-                            orderNode.Description = "Ord: " + ((SOOrder)line).OrderNbr.Trim() + " - " + orderStatusDesc;
-                            orderNode.OrderNbr = ((SOOrder)line).OrderNbr.Trim();
-                            orderNode.OrderType = ((SOOrder)line).OrderType.Trim();
+                            orderNode.ItemCD = "OO" + order.OrderNbr.Trim();
+                            orderNode.Description = "Ord: " + order.OrderNbr.Trim() + " - " + orderStatusDesc;
+                            orderNode.OrderNbr = order.OrderNbr.Trim();
+                            orderNode.OrderType = order.OrderType.Trim();
                             orderNode.ShipmentNbr = null;
 
                             yield return orderNode;
@@ -397,7 +397,7 @@ namespace MellaTia
             List<LineDetails> data = new List<LineDetails>();
 
             // That's how we will find if the user has chosen a customer
-            CustomerFilter row = (this.CustFilter).Select();
+            CustomerFilter row = CustFilter.Select();
 
             if ((row != null && !row.CustomerID.HasValue && row.ShowAllCustomers == false) || isLicensed == false)
                 return data;
@@ -406,7 +406,7 @@ namespace MellaTia
                 (TreeViewDataSource.Current.OrderNbr != null || TreeViewDataSource.Current.ShipmentNbr != null || TreeViewDataSource.Current.InvoiceNbr != null))
             {
                 bool activeRowChanged = false;
-                string itemCD = TreeViewDataSource.Current.OrderNbr ?? TreeViewDataSource.Current.InvoiceNbr ?? TreeViewDataSource.Current.OrderNbr;
+                string itemCD = TreeViewDataSource.Current.OrderNbr ?? TreeViewDataSource.Current.InvoiceNbr;
                 string shipmentNbr = TreeViewDataSource.Current.ShipmentNbr;
                 // A shipment node also carries its order number. Clearing itemCD keeps the
                 // comparison on the shipment number only.
@@ -464,17 +464,16 @@ namespace MellaTia
 						And2<Where<SOOrder.orderDate, GreaterEqual<Current<CustomerFilter.startDate>>,Or<Current<CustomerFilter.startDate>,IsNull>>,
 						And<Where<SOOrder.orderDate, LessEqual<Current<CustomerFilter.endDate>>,Or<Current<CustomerFilter.endDate>,IsNull>>>>>>>>>.Select(this))
                     {
-                        SOLine soLine = (SOLine)line;
+                        SOLine soLine = line;
                         SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(soLine);
-                        SOOrder order = line;
 
                         InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>
 							.Select(this, soLine.InventoryID);
 
 						if (item != null)
-                            extension.ItemClassID = item == null ? null : item.ItemClassID;
+                            extension.ItemClassID = item.ItemClassID;
 
-                        data.Add(SOLineToLineDetails(line, extension, item));
+                        data.Add(SOLineToLineDetails(soLine, extension, item));
                     }
                 }
                 //If a SO has been selected.
@@ -488,16 +487,15 @@ namespace MellaTia
                                                                     And<SOLine.orderType, Equal<Required<SOLine.orderType>>>>>
                         .Select(this, TreeViewDataSource.Current.OrderNbr, TreeViewDataSource.Current.OrderType))
                     {
-                        SOLine soLine = (SOLine)line;
+                        SOLine soLine = line;
                         SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(soLine);
-                        SOOrder order = line;
 
                         InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, soLine.InventoryID);
 
 						if (item != null)
-                            extension.ItemClassID = item == null ? null : item.ItemClassID;
+                            extension.ItemClassID = item.ItemClassID;
 
-                        data.Add(SOLineToLineDetails(line, extension, item));
+                        data.Add(SOLineToLineDetails(soLine, extension, item));
                     }
                 }
                 //if a Shipment has been selected
@@ -513,8 +511,8 @@ namespace MellaTia
                                             Where<SOShipLine.shipmentNbr, Equal<Required<SOShipLine.shipmentNbr>>>>
                             .Select(this, TreeViewDataSource.Current.ShipmentNbr))
                         {
-                            SOShipLine shipLine = (SOShipLine)line;
-                            SOLine soLine = (SOLine)line;
+                            SOShipLine shipLine = line;
+                            SOLine soLine = line;
 
                             InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, soLine.InventoryID);
 
@@ -531,8 +529,8 @@ namespace MellaTia
                                                                             Where<SOLineSplit.pOReceiptNbr, Equal<Required<SOLineSplit.pOReceiptNbr>>>>
                             .Select(this, TreeViewDataSource.Current.ShipmentNbr))
                         {
-                            SOLineSplit split = (SOLineSplit)line;
-                            SOLine soLine = (SOLine)line;
+                            SOLineSplit split = line;
+                            SOLine soLine = line;
 
 							InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, soLine.InventoryID);
 
@@ -552,7 +550,7 @@ namespace MellaTia
 
                         InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, arTran.InventoryID);
 
-						data.Add(ARTranToLineDetails((ARTran)line, item));
+						data.Add(ARTranToLineDetails(arTran, item));
                     }
                 }
             }
@@ -573,8 +571,7 @@ namespace MellaTia
         /// </summary>
         private bool IsPeriodWithinRange(string period, int year)
         {
-            int Yr = System.Convert.ToInt16(period.Substring(0, 4));
-            return Yr == year;
+            return System.Convert.ToInt16(period.Substring(0, 4)) == year;
         }
         #region GetSubnodes
         /// <summary>
@@ -655,12 +652,12 @@ namespace MellaTia
 				return "NULL";
 			}
 
-			if ((printDocType == "DRM"))
+			if (printDocType == "DRM")
 			{
 				return "DM";
             }
 
-			if ((printDocType == "CRM"))
+			if (printDocType == "CRM")
 			{
 				return "CM";
             }
@@ -696,14 +693,13 @@ namespace MellaTia
                                     Aggregate<
                                         GroupBy<SOOrder.orderNbr>>>.Select(this))
                 {
-                    SOLine line = (SOLine)record;
-                    SOLine line_1 = line;
-                    SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(line_1);
+                    SOLine line = record;
+                    SOLine_Ext extension = PXCache<SOLine>.GetExtension<SOLine_Ext>(line);
 
-                    InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line_1.InventoryID);
+                    InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line.InventoryID);
 
 					if (item != null)
-                        extension.ItemClassID = item == null ? null : item.ItemClassID;
+                        extension.ItemClassID = item.ItemClassID;
 
                     yield return SOLineToLineDetailsSmartPanel(line, extension, item);
                 }
@@ -720,12 +716,11 @@ namespace MellaTia
                                     Aggregate<
                                         GroupBy<ARTran.refNbr>>>.Select(this))
                 {
-                    ARTran line_2 = (ARTran)record;
-                    ARTran line_1 = line_2;
+                    ARTran line = record;
 
-                    InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line_1.InventoryID);
+                    InventoryItem item = PXSelect<InventoryItem, Where<InventoryItem.inventoryID, Equal<Required<InventoryItem.inventoryID>>>>.Select(this, line.InventoryID);
 
-					yield return ARTranToLineDetailsSmartPanel(line_1, item);
+					yield return ARTranToLineDetailsSmartPanel(line, item);
                 }
             }
         }
@@ -794,8 +789,8 @@ namespace MellaTia
                                                             And<BaseARHistoryByPeriod.branchID, Equal<ARHistory.branchID>>>>>>>,
                                                                 Where<ARHistory.customerID, Equal<Required<CustomerFilter.customerID>>>>.Select(this, settings.CustomerID))
                 {
-                    ARHistory history = (ARHistory)line;
-                    BaseARHistoryByPeriod historyByPeriod = (BaseARHistoryByPeriod)line;
+                    ARHistory history = line;
+                    BaseARHistoryByPeriod historyByPeriod = line;
                     if (IsPeriodWithinRange(history.FinPeriodID, System.DateTime.Today.AddYears(-1).Year) && (historyByPeriod.FinPeriodID == historyByPeriod.LastActivityPeriod))
                     {
                         // The cast throws if FinPtdSales is null.
@@ -866,7 +861,7 @@ namespace MellaTia
         /// </summary>
         protected virtual void CustomerFilter_CustomerID_FieldUpdated(PXCache sender, PXFieldUpdatedEventArgs e)
         {
-            if ((object)e.Row == null) return;
+            if (e.Row == null) return;
             CustomerFilter row = (CustomerFilter)e.Row;
             row.OrderNbr = null;
             row.ContactID = null;
@@ -888,7 +883,7 @@ namespace MellaTia
 
         protected virtual void CustomerFilter_ShowAllCustomers_FieldUpdated(PXCache sender, PXFieldUpdatedEventArgs e)
         {
-            if ((object)e.Row == null) return;
+            if (e.Row == null) return;
             CustomerFilter row = (CustomerFilter)e.Row;
 
             // Assigning the field directly raises no FieldUpdated for the customer, so the filters
@@ -899,11 +894,10 @@ namespace MellaTia
 
         protected virtual void CustomerFilter_StartDate_FieldDefaulting(PXCache sender, PXFieldDefaultingEventArgs e)
         {
-            if ((object)e.Row == null) return;
+            if (e.Row == null) return;
 
             // The default start date is January 1 of the current year by the server clock.
-            var Now = new System.DateTime(System.DateTime.Now.Year, 1, 1);
-            e.NewValue = Now;
+            e.NewValue = new System.DateTime(System.DateTime.Now.Year, 1, 1);
         }
 
         /// <summary>
@@ -912,7 +906,7 @@ namespace MellaTia
         /// </summary>
         public virtual void LineDetails_ItemAvailability_FieldSelecting(PXCache sender, PXFieldSelectingEventArgs e)
         {
-            if ((object)e.Row == null)
+            if (e.Row == null)
             {
                 e.ReturnValue = string.Empty;
                 return;
@@ -1113,26 +1107,19 @@ namespace MellaTia
         }
 
         /// <summary>
-        /// The object returned is a LineDetailsSmartPanel stored as LineDetails. The new
-        /// LineDetails created first is replaced.
+        /// The object returned is a LineDetailsSmartPanel stored as LineDetails.
         /// </summary>
         private LineDetails SOLineToLineDetails(SOLine soLineRow, SOLine_Ext detailExt, InventoryItem item)
         {
-            LineDetails line = new LineDetails();
-            line = SOLineToLineDetailsSmartPanel(soLineRow, detailExt, item);
-            return line;
+            return SOLineToLineDetailsSmartPanel(soLineRow, detailExt, item);
         }
         private LineDetails SOShipLineToLineDetails(SOShipLine soShipLineRow, SOLine soLineRow, InventoryItem item)
         {
-            LineDetails line = new LineDetails();
-            line = SOShipLineToLineDetailsSmartPanel(soShipLineRow, soLineRow, item);
-            return line;
+            return SOShipLineToLineDetailsSmartPanel(soShipLineRow, soLineRow, item);
         }
         private LineDetails ARTranToLineDetails(ARTran arTranRow, InventoryItem item)
         {
-            LineDetails line = new LineDetails();
-            line = ARTranToLineDetailsSmartPanel(arTranRow, item);
-            return line;
+            return ARTranToLineDetailsSmartPanel(arTranRow, item);
         }
 
 
@@ -1213,13 +1200,10 @@ namespace MellaTia
                     SOOrder order = eOrder.Document.Insert();
                     order.CustomerID = settings.CustomerID;
                     order = eOrder.Document.Update(order);
-                    SOLine line = new SOLine();
-
                     foreach(int? item in addedInventory)
                     {
-                        int itemID = (int)item;
-                        line = new SOLine();
-                        line.InventoryID = itemID;
+                        SOLine line = new SOLine();
+                        line.InventoryID = item;
                         line = eOrder.Transactions.Insert(line);
                     }
 
@@ -1240,13 +1224,10 @@ namespace MellaTia
                             throw new PXException("Records can only be inserted in open Sales Orders");
                         }
 
-                        SOLine line = new SOLine();
-
                         foreach (int? item in addedInventory)
                         {
-                            int itemID = (int)item;
-                            line = new SOLine();
-                            line.InventoryID = itemID;
+                            SOLine line = new SOLine();
+                            line.InventoryID = item;
                             line = eOrder.Transactions.Insert(line);
                         }
 
@@ -1335,18 +1316,16 @@ namespace MellaTia
                     order.CustomerID = settings.CustomerID ?? source?.CustomerID;
                     order = eOrder.Document.Update(order);
 
-                    SOLine line = new SOLine();
                     // PrevItems.Select() runs prevItems, so the lines copied are those of the
                     // currently selected order.
-                    foreach (PXResult<LineDetails> iLine in PrevItems.Select())
+                    foreach (LineDetails detail in PrevItems.Select())
                     {
-                        LineDetails pLine = (LineDetails)iLine;
-                        line = new SOLine();
+                        SOLine line = new SOLine();
                         line.BranchID = eOrder.Document.Current.BranchID;
-                        line.InventoryID = pLine.InventoryID;
-                        line.SiteID = pLine.SiteID;
-                        line.OrderQty = pLine.OrderQty;
-                        line.UOM = pLine.UOM;
+                        line.InventoryID = detail.InventoryID;
+                        line.SiteID = detail.SiteID;
+                        line.OrderQty = detail.OrderQty;
+                        line.UOM = detail.UOM;
                         line = eOrder.Transactions.Insert(line);
                     }
                     throw new PXRedirectRequiredException(eOrder, null) { Mode = PXBaseRedirectException.WindowMode.NewWindow };
