@@ -1352,6 +1352,6 @@ namespace MellaTia
         }
         #endregion
         #endregion
+        #endregion
     }
 }
-#endregion
