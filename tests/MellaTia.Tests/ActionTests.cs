@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MellaTia.Tests
 {
-    /// <summary>J11 to J15 the actions of the sales view.</summary>
+    /// <summary>The actions of the sales view.</summary>
     public class ActionTests
     {
         private static T Opened<T>(PXAction action) where T : PXGraph
@@ -31,7 +31,7 @@ namespace MellaTia.Tests
         private static object[] Lines(SOOrderEntry entry)
             => entry.Transactions.Cache.Inserted.Cast<SOLine>().SelectMany(l => new object[] { l.OrderNbr, l.LineNbr, l.InventoryID, l.CustomerID }).ToArray();
 
-        #region J11 Inventory summary
+        #region Inventory summary
 
         [Fact]
         public void InventorySummaryOpensOnTheLinesItemAndNeedsALineWithAnItem()
@@ -46,7 +46,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J12 Quick SO creation
+        #region Quick SO creation
 
         [Fact]
         public void QuickOrderMakesAnUnsavedOrderForTheCustomerWithEachTickedItemOnce()
@@ -92,7 +92,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J13 View source
+        #region View source
 
         private static T Source<T>(OrderTreeView graph, string parent, string node) where T : PXGraph
         {
@@ -119,7 +119,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J14 Duplicate order
+        #region Duplicate order
 
         [Fact]
         public void DuplicateOrderCopiesTheOrderNodesLinesIntoANewOrder()
@@ -143,7 +143,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J15 View customer
+        #region View customer
 
         [Fact]
         public void ViewCustomerOpensTheCustomerOfTheGridLine()

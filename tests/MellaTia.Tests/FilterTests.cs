@@ -10,10 +10,10 @@ using Xunit;
 
 namespace MellaTia.Tests
 {
-    /// <summary>J4 the filter's defaults and resets, J5 its lookups, J9 the customer summary.</summary>
+    /// <summary>The filter's defaults and resets, its lookups and the customer summary.</summary>
     public class FilterTests
     {
-        #region J4 Filter
+        #region Filter
 
         [Fact]
         public void NewFilterIsDefaultedAndSettingTheCustomerResetsTheOtherFields()
@@ -71,7 +71,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J5 Lookups
+        #region Lookups
 
         private static int?[] Contacts(OrderTreeView graph)
             => PXSelectorAttribute.SelectAll<CustomerFilter.contactID>(graph.CustFilter.Cache, graph.CustFilter.Current).Select(c => ((Contact)c).ContactID).ToArray();
@@ -114,7 +114,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J9 Customer summary
+        #region Customer summary
 
         [Fact]
         public void SummaryGivesBalanceLastDatesAndSalesFromHistory()

@@ -5,12 +5,12 @@ using Xunit;
 
 namespace MellaTia.Tests
 {
-    /// <summary>J7 the lines grid, J8 item availability, J10 the item history panel.</summary>
+    /// <summary>The lines grid, item availability and the item history panel.</summary>
     public class GridTests
     {
         private static object[] Row(LineDetails line) => new object[] { line.LineType, line.OrderNbr, line.LineNbr, line.InventoryID, line.CuryLineAmt };
 
-        #region J7 Lines
+        #region Lines
 
         [Fact]
         public void OrderNodeLinesCarryTheMarginsOfTheLineExtension()
@@ -46,7 +46,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J8 Availability
+        #region Availability
 
         private static object Availability(OrderTreeView graph, int index)
             => graph.PrevItems.Cache.GetValueExt(Host.Lines(graph, "0", "OOSO001")[index], "ItemAvailability");
@@ -67,7 +67,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J10 Item history
+        #region Item history
 
         private static string[] History(OrderTreeView graph, string parent, string node)
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace MellaTia.Tests
 {
-    /// <summary>J1 to J3 the menu actions of the host screens, J16 the licence check.</summary>
+    /// <summary>The menu actions of the host screens and the licence check.</summary>
     public class LaunchTests
     {
         private static OrderTreeView Opened(PXAction action)
@@ -17,7 +17,7 @@ namespace MellaTia.Tests
             return (OrderTreeView)redirect.Graph;
         }
 
-        #region J1 Customers screen
+        #region Customers screen
 
         private static bool Enabled(CustomerMaint screen, Customer customer)
         {
@@ -54,7 +54,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J2 Stock items screen
+        #region Stock items screen
 
         [Fact]
         public void StockItemsScreenOpensTheSalesViewWithNoCustomer()
@@ -84,7 +84,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J3 Sales orders screen
+        #region Sales orders screen
 
         [Fact]
         public void SalesOrderScreenOpensTheSalesViewOnTheOrder()
@@ -116,7 +116,7 @@ namespace MellaTia.Tests
 
         #endregion
 
-        #region J16 Licence
+        #region Licence
 
         [Fact]
         public void ShowingTheFilterRunsTheLicenceCheckWhichRefusesAndLeavesTheScreenEmpty()
