@@ -35,7 +35,7 @@ namespace MellaTia
 
             // Disabled only for a new item that still has no inventory code; every other state
             // enables it.
-            var isEnabled = !((sender.GetStatus(inventoryitem) == PXEntryStatus.Inserted && inventoryitem.InventoryCD == null));
+            var isEnabled = !(sender.GetStatus(inventoryitem) == PXEntryStatus.Inserted && inventoryitem.InventoryCD == null);
 
             openCustomerLaunchPad.SetEnabled(isEnabled);
         }
